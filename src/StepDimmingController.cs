@@ -5,7 +5,6 @@ using NetworkLayout;
 using System.Collections.Generic;
 using CommLayerInterface;
 using Utility;
-using Utility.FeatureSet;
 
 internal class StepDimmingController : StepDimmingScript
 {
@@ -31,7 +30,7 @@ internal class StepDimmingController : StepDimmingScript
     }
     
 
-    protected override void WriteFeature(bool enabled, NetworkNode node)
+    protected override void WriteEnabled(bool enabled, NetworkNode node)
     {
         // Stores exactly 0 or 1 in the single enabled byte.
         byte selected = (byte)(enabled ? 1 : 0);

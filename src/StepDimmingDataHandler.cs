@@ -30,7 +30,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
         }
     }
 
-    public StepDimmingDataHandler(FeatureViewModel viewModel) : base(viewModel, FeatureSet.StepDimming)
+    public StepDimmingDataHandler(FeatureViewModel viewModel) : base(viewModel, FeatureSet.StepDimming.FeatureId)
     {
     }
 

@@ -4,7 +4,6 @@ using System.Data;
 
 using CommLayer;
 using Utility;
-using Utility.Protocol.Communication;
 using Utility.Protocol.Enum;
 
 using CommLayerInterface;
@@ -12,7 +11,6 @@ using CommLayerInterface;
 using NetworkLayout;
 
 using FeatureGenerics.Scripts;
-using Utility.Types;
 
 /// <summary>
 /// Base for step dimming scripts: one cached table per parameter, keyed by its parameter name, with
