@@ -20,10 +20,10 @@ internal class StepDimmingController : StepDimmingScript
 
     protected override void ReadEnabled(NetworkNode node)
     {
-        ReadMemoryBank(MemBanks.ApplicationDimMemBank, (byte)MemoryOffsetScalable.StepDimming.Enabled, sizeof(byte), ProcessReadFromActiveDevice, node);
+        ReadMemoryBank(MemBanks.ApplicationDimMemBank, (byte)MemoryOffsetScalable.StepDimming.Enabled, sizeof(byte), ProcessEnabledRead, node);
     }
 
-    private void ProcessReadFromActiveDevice(CommunicationMessage message)
+    private void ProcessEnabledRead(CommunicationMessage message)
     {
         // Any nonzero byte counts as enabled, so a stored 2 reads back as true.
         FeatureData[Utility.FeatureSet.StepDimming.Enabled].Rows.Add((message.Data[0] >= 1));
@@ -45,7 +45,7 @@ internal class StepDimmingController : StepDimmingScript
     {
         // Reads 4 consecutive bytes starting at the Mode offset, which covers the mode and the
         // three dim levels.
-        ReadMemoryBank(MemBanks.ApplicationDimMemBank, (byte) MemoryOffsetScalable.StepDimming.Mode, 4, ProcessReadFromActiveDevice_Enabled, node);
+        ReadMemoryBank(MemBanks.ApplicationDimMemBank, (byte) MemoryOffsetScalable.StepDimming.Mode, 4, ProcessDimLevelsRead, node);
     }
 
     protected override void WriteDimLevels(Dictionary<string,byte> values, NetworkNode node)
@@ -64,7 +64,7 @@ internal class StepDimmingController : StepDimmingScript
     /// Bytes map in the order Mode, BiLevel, TriLevel line 1, TriLevel line 2, the same order
     /// WriteDimLevels packs them, so both methods must change together.
     /// </summary>
-    private void ProcessReadFromActiveDevice_Enabled(CommunicationMessage message)
+    private void ProcessDimLevelsRead(CommunicationMessage message)
     {
         FeatureData[Utility.FeatureSet.StepDimming.Mode].Rows.Add(message.Data[0]);
         FeatureData[Utility.FeatureSet.StepDimming.BiLevelActiveDimLevel].Rows.Add(message.Data[1]);
