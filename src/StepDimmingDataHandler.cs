@@ -339,7 +339,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
 
         internal void LoadConfiguration()
         {
-            script.ResetDimLevels(Handler.ReadNode);
+            script.QueueDimLevelRead(Handler.ReadNode);
         }
     }
 

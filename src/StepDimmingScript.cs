@@ -93,7 +93,7 @@ internal abstract class StepDimmingScript : FeatureScript
     /// Clears all four dim level tables together because one queued read, under the shared Values
     /// key, refills them all.
     /// </summary>
-    internal void ResetDimLevels(NetworkNode node)
+    internal void QueueDimLevelRead(NetworkNode node)
     {
         //initialize cache
         FeatureData[Utility.FeatureSet.StepDimming.Mode].Clear();
