@@ -23,7 +23,7 @@ namespace FeatureStepDimming {
         ///   Returns the cached ResourceManager instance used by this class.
         /// </summary>
         [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Resources.ResourceManager ResourceLookup {
+        internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
                     global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager(StringTable.br(18809), typeof(Strings).Assembly);
@@ -52,7 +52,7 @@ namespace FeatureStepDimming {
         /// </summary>
         internal static string BiLevelDimLevelText {
             get {
-                return ResourceLookup.GetString("BiLevelActiveDimLevel", resourceCulture);
+                return ResourceManager.GetString("BiLevelActiveDimLevel", resourceCulture);
             }
         }
         
@@ -61,7 +61,7 @@ namespace FeatureStepDimming {
         /// </summary>
         internal static string ModeText {
             get {
-                return ResourceLookup.GetString("Mode", resourceCulture);
+                return ResourceManager.GetString("Mode", resourceCulture);
             }
         }
         
@@ -70,7 +70,7 @@ namespace FeatureStepDimming {
         /// </summary>
         internal static string TriLevelLine1DimLevelText {
             get {
-                return ResourceLookup.GetString("TriLevelLine1ActiveDimLevel", resourceCulture);
+                return ResourceManager.GetString("TriLevelLine1ActiveDimLevel", resourceCulture);
             }
         }
         
@@ -79,7 +79,7 @@ namespace FeatureStepDimming {
         /// </summary>
         internal static string TriLevelLine2DimLevelText {
             get {
-                return ResourceLookup.GetString("TriLevelLine2ActiveDimLevel", resourceCulture);
+                return ResourceManager.GetString("TriLevelLine2ActiveDimLevel", resourceCulture);
             }
         }
     }
