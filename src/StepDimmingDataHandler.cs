@@ -54,8 +54,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
         if (!featureDataIsValid)
         {
             string message = string.Format(FeatureGenericStrings.DataHandler_Error_WhileLoadingFeatureValues, base.FeatureId);
-            string details = null;
-            base.InvokeErrorMessage(message, details);
+            base.InvokeErrorMessage(message, null);
             return null;
         }
         // The clone is edited, so the live model stays unchanged until the caller accepts the
@@ -100,8 +99,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
         if (!StepDimmingModel.IsValid)
         {
             string message = string.Format(FeatureGenericStrings.DataHandler_Error_FeatureDataIsInvalid, base.FeatureId);
-            string details = null;
-            base.InvokeErrorMessage(message, details);
+            base.InvokeErrorMessage(message, null);
             // An invalid model still returns a feature data object, with only the id, extension
             // and version and no items, after the error is reported.
             return featureData;
@@ -184,7 +182,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
     /// </summary>
     public override void HandleFeatureDataReceived(string featureName)
     {
-        if (!(featureName == FeatureSet.StepDimming.Values))
+        if (featureName != FeatureSet.StepDimming.Values)
         {
             return;
         }

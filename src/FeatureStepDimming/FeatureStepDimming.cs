@@ -15,19 +15,13 @@ namespace FeatureStepDimming
         public string FeatureId => FeatureSet.StepDimming.FeatureId;
         public FeatureScript GetScript(string scriptId, CommLayer.ICommunicationManager commManager, object specialParametersObject = null)
         {
-            var text = scriptId;
-            FeatureScript result;
             // Any script id other than this one yields null, so callers must handle a missing
             // script.
-            if (!(text == StringTable.br(18852)))
+            if (scriptId != StringTable.br(18852))
             {
-                result = null;
+                return null;
             }
-            else
-            {
-                result = new StepDimmingController(commManager);
-            }
-            return result;
+            return new StepDimmingController(commManager);
         }
 
         /// <summary>
