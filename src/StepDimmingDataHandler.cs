@@ -217,7 +217,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
         var context = new ReadEnabledContext();
         context.Handler = this;
         context.script = (StepDimmingController)base.Script;
-        base.ExecuteReadWriteFunction(new Action(context.LoadEnabled), FeatureSet.StepDimming.Enabled);
+        base.ExecuteReadWriteFunction(context.LoadEnabled, FeatureSet.StepDimming.Enabled);
     }
 
     /// <summary>
@@ -233,7 +233,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
         var context = new WriteEnabledContext();
         context.Handler = this;
         context.script = (StepDimmingController)base.Script;
-        base.ExecuteReadWriteFunction(new Action(context.SaveEnabled), FeatureSet.StepDimming.Enabled);
+        base.ExecuteReadWriteFunction(context.SaveEnabled, FeatureSet.StepDimming.Enabled);
     }
 
     /// <summary>
@@ -245,7 +245,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
         var context = new ReadConfigurationContext();
         context.Handler = this;
         context.script = (StepDimmingController)base.Script;
-        base.ExecuteReadWriteFunction(new Action(context.LoadConfiguration), FeatureSet.StepDimming.Values);
+        base.ExecuteReadWriteFunction(context.LoadConfiguration, FeatureSet.StepDimming.Values);
     }
 
     /// <summary>
@@ -276,7 +276,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
             }
         };
         context.script = (StepDimmingController)base.Script;
-        base.ExecuteReadWriteFunction(new Action(context.SaveConfiguration), FeatureSet.StepDimming.Values);
+        base.ExecuteReadWriteFunction(context.SaveConfiguration, FeatureSet.StepDimming.Values);
     }
 
     /// <summary>
