@@ -191,17 +191,17 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
         {
             // Each table read from the script must have at least one row, or the index throws.
             dataTable = base.Script.GetData(FeatureSet.StepDimming.Enabled);
-            StepDimmingTempModel.FeatureEnabled = DataRowExtensions.Field<bool>(dataTable.Rows[IndexHelper.bu(0)], FeatureSet.StepDimming.Enabled);
+            StepDimmingTempModel.FeatureEnabled = dataTable.Rows[IndexHelper.bu(0)].Field<bool>(FeatureSet.StepDimming.Enabled);
         }
         dataTable = base.Script.GetData(FeatureSet.StepDimming.Mode);
         // Field<byte> needs the column to hold byte values; another numeric type throws.
-        StepDimmingTempModel.Mode.Value = DataRowExtensions.Field<byte>(dataTable.Rows[IndexHelper.bu(0)], FeatureSet.StepDimming.Mode);
+        StepDimmingTempModel.Mode.Value = dataTable.Rows[IndexHelper.bu(0)].Field<byte>(FeatureSet.StepDimming.Mode);
         dataTable = base.Script.GetData(FeatureSet.StepDimming.BiLevelActiveDimLevel);
-        StepDimmingTempModel.BiLevelActiveDimLevel.Value = DataRowExtensions.Field<byte>(dataTable.Rows[IndexHelper.bu(0)], FeatureSet.StepDimming.BiLevelActiveDimLevel);
+        StepDimmingTempModel.BiLevelActiveDimLevel.Value = dataTable.Rows[IndexHelper.bu(0)].Field<byte>(FeatureSet.StepDimming.BiLevelActiveDimLevel);
         dataTable = base.Script.GetData(FeatureSet.StepDimming.TriLevelLine1ActiveDimLevel);
-        StepDimmingTempModel.TriLevelLine1ActiveDimLevel.Value = DataRowExtensions.Field<byte>(dataTable.Rows[IndexHelper.bu(0)], FeatureSet.StepDimming.TriLevelLine1ActiveDimLevel);
+        StepDimmingTempModel.TriLevelLine1ActiveDimLevel.Value = dataTable.Rows[IndexHelper.bu(0)].Field<byte>(FeatureSet.StepDimming.TriLevelLine1ActiveDimLevel);
         dataTable = base.Script.GetData(FeatureSet.StepDimming.TriLevelLine2ActiveDimLevel);
-        StepDimmingTempModel.TriLevelLine2ActiveDimLevel.Value = DataRowExtensions.Field<byte>(dataTable.Rows[IndexHelper.bu(0)], FeatureSet.StepDimming.TriLevelLine2ActiveDimLevel);
+        StepDimmingTempModel.TriLevelLine2ActiveDimLevel.Value = dataTable.Rows[IndexHelper.bu(0)].Field<byte>(FeatureSet.StepDimming.TriLevelLine2ActiveDimLevel);
     }
 
     /// <summary>
@@ -296,7 +296,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
         {
             itemNames.Add(FeatureSet.StepDimming.Enabled);
         }
-        return itemNames.All<string>(data.ItemData.ContainsKey);
+        return itemNames.All(data.ItemData.ContainsKey);
     }
 
     /// <summary>
