@@ -216,7 +216,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
         }
         var context = new ReadEnabledContext();
         context.Handler = this;
-        context.script = (StepDimmingController)base.Script;
+        context.Script = (StepDimmingController)base.Script;
         base.ExecuteReadWriteFunction(context.LoadEnabled, FeatureSet.StepDimming.Enabled);
     }
 
@@ -232,7 +232,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
         }
         var context = new WriteEnabledContext();
         context.Handler = this;
-        context.script = (StepDimmingController)base.Script;
+        context.Script = (StepDimmingController)base.Script;
         base.ExecuteReadWriteFunction(context.SaveEnabled, FeatureSet.StepDimming.Enabled);
     }
 
@@ -244,7 +244,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
     {
         var context = new ReadConfigurationContext();
         context.Handler = this;
-        context.script = (StepDimmingController)base.Script;
+        context.Script = (StepDimmingController)base.Script;
         base.ExecuteReadWriteFunction(context.LoadConfiguration, FeatureSet.StepDimming.Values);
     }
 
@@ -256,7 +256,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
     {
         var context = new WriteConfigurationContext();
         context.Handler = this;
-        context.values = new Dictionary<string, byte>
+        context.Values = new Dictionary<string, byte>
         {
             {
                 FeatureSet.StepDimming.Mode,
@@ -275,7 +275,7 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
                 StepDimmingModel.TriLevelLine2ActiveDimLevel.Value
             }
         };
-        context.script = (StepDimmingController)base.Script;
+        context.Script = (StepDimmingController)base.Script;
         base.ExecuteReadWriteFunction(context.SaveConfiguration, FeatureSet.StepDimming.Values);
     }
 
@@ -305,19 +305,19 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
     /// </summary>
     private sealed class ReadEnabledContext
     {
-        public StepDimmingScript script;
+        public StepDimmingScript Script;
 
         public StepDimmingDataHandler Handler;
 
         internal void LoadEnabled()
         {
-            script.QueueEnabledRead(Handler.ReadNode);
+            Script.QueueEnabledRead(Handler.ReadNode);
         }
     }
 
     private sealed class WriteEnabledContext
     {
-        public StepDimmingScript script;
+        public StepDimmingScript Script;
 
         public StepDimmingDataHandler Handler;
 
@@ -325,33 +325,33 @@ internal class StepDimmingDataHandler : FeatureDataHandlerBase, IFileDataHandler
         {
             // The enabled value is read from the model when the action runs, not when the context
             // is built.
-            script.QueueEnabledWrite(Handler.Model.FeatureEnabled, Handler.WriteNode);
+            Script.QueueEnabledWrite(Handler.Model.FeatureEnabled, Handler.WriteNode);
         }
     }
 
     private sealed class ReadConfigurationContext
     {
-        public StepDimmingScript script;
+        public StepDimmingScript Script;
 
         public StepDimmingDataHandler Handler;
 
         internal void LoadConfiguration()
         {
-            script.QueueDimLevelRead(Handler.ReadNode);
+            Script.QueueDimLevelRead(Handler.ReadNode);
         }
     }
 
     private sealed class WriteConfigurationContext
     {
-        public StepDimmingScript script;
+        public StepDimmingScript Script;
 
-        public Dictionary<string, byte> values;
+        public Dictionary<string, byte> Values;
 
         public StepDimmingDataHandler Handler;
 
         internal void SaveConfiguration()
         {
-            script.QueueDimLevelWrite(values, Handler.WriteNode);
+            Script.QueueDimLevelWrite(Values, Handler.WriteNode);
         }
     }
 }
