@@ -1,5 +1,6 @@
 // Plays the host program's part and no more: loads the step dimming plug-in, connects it to a
-// stand-in driver and runs the plug-in's jobs on the values given on the command line:
+// stand-in driver and runs a read, a save, a write and a load with the values given on the
+// command line:
 // <enabled> <mode> <bi-level> <tri-level line 1> <tri-level line 2>
 using System;
 using System.Linq;

@@ -7,7 +7,7 @@ using Xunit;
 namespace FeatureStepDimming.Tests
 {
     /// <summary>
-    /// Jobs 3 and 4, on stand-in drivers, with the queue run as the host runs it.
+    /// Reads from and writes to stand-in drivers, with the queue run as the host runs it.
     /// </summary>
     public class DeviceTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace FeatureStepDimming.Tests
 {
     /// <summary>
-    /// Jobs 1, 2, 5, 6 and 7, through the plug-in as a host uses it.
+    /// Entry, device limits, save, load, compare and copy, through the plug-in as a host uses it.
     /// </summary>
     public class PluginTests
     {
