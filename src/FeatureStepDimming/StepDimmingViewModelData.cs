@@ -160,24 +160,24 @@ namespace FeatureStepDimming
             this._enabled = true;
 
             //Mode
-            (Parameters[Utility.FeatureSet.StepDimming.Mode] as Parameter<byte>).Min = 0;
-            (Parameters[Utility.FeatureSet.StepDimming.Mode] as Parameter<byte>).Max = 1;
-            (Parameters[Utility.FeatureSet.StepDimming.Mode] as Parameter<byte>).Value = 0;
+            Mode.Min = 0;
+            Mode.Max = 1;
+            Mode.Value = 0;
             
             // BiLevelActiveDimLevel
-            (Parameters[Utility.FeatureSet.StepDimming.BiLevelActiveDimLevel] as Parameter<byte>).Min = 1;
-            (Parameters[Utility.FeatureSet.StepDimming.BiLevelActiveDimLevel] as Parameter<byte>).Max = (byte)IndexHelper.bu(7);
-            (Parameters[Utility.FeatureSet.StepDimming.BiLevelActiveDimLevel] as Parameter<byte>).Value = (byte)IndexHelper.bu(8);
+            BiLevelActiveDimLevel.Min = 1;
+            BiLevelActiveDimLevel.Max = (byte)IndexHelper.bu(7);
+            BiLevelActiveDimLevel.Value = (byte)IndexHelper.bu(8);
 
             // TriLevelLine1ActiveDimLevel
-            (Parameters[Utility.FeatureSet.StepDimming.TriLevelLine1ActiveDimLevel] as Parameter<byte>).Min = 1;
-            (Parameters[Utility.FeatureSet.StepDimming.TriLevelLine1ActiveDimLevel] as Parameter<byte>).Max = (byte)IndexHelper.bu(7);
-            (Parameters[Utility.FeatureSet.StepDimming.TriLevelLine1ActiveDimLevel] as Parameter<byte>).Value = (byte)IndexHelper.bu(9);
+            TriLevelLine1ActiveDimLevel.Min = 1;
+            TriLevelLine1ActiveDimLevel.Max = (byte)IndexHelper.bu(7);
+            TriLevelLine1ActiveDimLevel.Value = (byte)IndexHelper.bu(9);
 
             // TriLevelLine2ActiveDimLevel
-            (Parameters[Utility.FeatureSet.StepDimming.TriLevelLine2ActiveDimLevel] as Parameter<byte>).Min = 1;
-            (Parameters[Utility.FeatureSet.StepDimming.TriLevelLine2ActiveDimLevel] as Parameter<byte>).Max = (byte)IndexHelper.bu(7);
-            (Parameters[Utility.FeatureSet.StepDimming.TriLevelLine2ActiveDimLevel] as Parameter<byte>).Value = (byte)IndexHelper.bu(10);
+            TriLevelLine2ActiveDimLevel.Min = 1;
+            TriLevelLine2ActiveDimLevel.Max = (byte)IndexHelper.bu(7);
+            TriLevelLine2ActiveDimLevel.Value = (byte)IndexHelper.bu(10);
         }
         #endregion
     }
