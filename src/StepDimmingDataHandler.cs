@@ -2,7 +2,6 @@ using FeatureGenerics;
 using FeatureGenerics.DataHandler;
 using FeatureGenerics.ViewModel;
 using FeatureStepDimming;
-using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
